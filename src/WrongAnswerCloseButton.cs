@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WrongAnswerCloseButton : MonoBehaviour
+{
+    public void Close(){
+        Destroy(gameObject);
+    }
+}
