@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using QRCode;
 using I2.Loc;
+using Telbereldata;
 
 public class ClaimFlowButtons : MonoBehaviour {
 

@@ -31,9 +31,9 @@ public class LifecycleData
 
     public long SpawnEvery()
     {
-        // The total is in milliseconds, e.g. 1 minute 30 seconds gives 90000. The int arithmetic
-        // overflows once Days is 25 or more.
-        return this.Days * 86400000 + this.Hours * 3600000 + this.Minutes * 60000 + this.Seconds * 1000 + this.Milliseconds;
+        // The total is in milliseconds, e.g. 1 minute 30 seconds gives 90000. The sum is taken in
+        // long, so periods of 25 days or more do not overflow.
+        return this.Days * 86400000L + this.Hours * 3600000L + this.Minutes * 60000L + this.Seconds * 1000L + this.Milliseconds;
     }
 }
 

@@ -56,7 +56,7 @@ public class OnboardingNavigation : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        DataSaver.LoadUserSettings(out settings);
+        DataSaver.LoadUserSettings(ref settings);
         if (settings == null)
         {
             settings = new UserSettings();                      // Initializes default settings

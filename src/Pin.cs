@@ -52,3 +52,24 @@ public class PinPieceData
     public Sprite Sprite;
     public bool Offered;
 }
+
+public enum Names
+{
+    Jersey,
+    Rings,
+    Snowflake,
+    Snowglobe,
+    Snowman,
+    Excellence,
+    Friendship,
+    Respect,
+    Olympian,
+    Pavilion
+}
+
+public enum PinRarity
+{
+    Common,
+    Rare,
+    Legendary
+}

@@ -295,7 +295,7 @@ public class QuizCard : MonoBehaviour {
         UnityEngine.Analytics.Analytics.CustomEvent(eventName, dict);
     }
 
-    void triggerAnalyticsPinAddedToCollection(string _name, Rarity _rarity)
+    void triggerAnalyticsPinAddedToCollection(string _name, PinRarity _rarity)
     {
         string eventName = "PinAddedToCollection";
         var dict = new System.Collections.Generic.Dictionary<string, object>();

@@ -1,0 +1,300 @@
+// The host's part: runs the engine's frame loop in real time and turns the player's typed taps and the
+// phone's device events into engine and plug-in calls.
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using I2.Loc;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Video;
+
+namespace Player
+{
+    public static class Host
+    {
+        static readonly Stopwatch clock = new Stopwatch();
+
+        /// <summary>A fresh start: the engine emptied, the scenes registered and scene 0 loaded.</summary>
+        public static void Start(string server)
+        {
+            Engine.Reset();
+            LocalizationManager.Reset();
+            iBeaconReceiver.Reset();
+            BluetoothState.Reset();
+            MNPopup.Reset();
+            Scenes.Server = string.IsNullOrEmpty(server) ? null : server.TrimEnd('/');
+            Scenes.Register();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+            clock.Restart();
+            // Loading routes to the first screen within a few frames.
+            Wait(0.2);
+        }
+
+        /// <summary>One frame, about 60 a second in real time.</summary>
+        public static void Frame()
+        {
+            double elapsed = clock.Elapsed.TotalSeconds;
+            if (elapsed < 1 / 60.0)
+            {
+                Thread.Sleep(TimeSpan.FromSeconds(1 / 60.0 - elapsed));
+            }
+            float deltaTime = (float)clock.Elapsed.TotalSeconds;
+            clock.Restart();
+            Engine.Frame(deltaTime);
+        }
+
+        public static void Wait(double seconds)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (DateTime.UtcNow < end && !Engine.QuitRequested)
+            {
+                Frame();
+            }
+        }
+
+        /// <summary>Runs one command, then one frame; `show` gives back what it prints.</summary>
+        public static string Execute(string line)
+        {
+            var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string output = "";
+            if (words.Length == 0)
+            {
+                return output;
+            }
+            try
+            {
+                output = Run(words);
+            }
+            catch (Exception e)
+            {
+                // As the engine's input does, a failure in what a tap calls is logged and play goes on.
+                UnityEngine.Debug.LogError(e.GetType().Name + ": " + e.Message);
+            }
+            Frame();
+            return output;
+        }
+
+        static string Run(string[] words)
+        {
+            string output = "";
+            string rest = words.Length > 2 ? string.Join(" ", words.Skip(2)) : "";
+            switch (words[0])
+            {
+                case "tap":
+                    Tap(words[1]);
+                    break;
+                case "type":
+                    Find(words[1]).GetComponent<InputField>().text = rest;
+                    break;
+                case "scroll":
+                    Scroll(Find(words[1]), Number(words[2]));
+                    break;
+                case "wait":
+                    Wait(Number(words[1]));
+                    break;
+                case "beacon":
+                    if (words[3] == "gone")
+                    {
+                        iBeaconReceiver.Gone(ushort.Parse(words[1]), ushort.Parse(words[2]));
+                    }
+                    else
+                    {
+                        iBeaconReceiver.Report(ushort.Parse(words[1]), ushort.Parse(words[2]), (Proximity)Enum.Parse(typeof(Proximity), words[3], true));
+                    }
+                    break;
+                case "gps":
+                    Gps(words);
+                    break;
+                case "bluetooth":
+                    BluetoothState.SetState((BluetoothLowEnergyState)Enum.Parse(typeof(BluetoothLowEnergyState), words[1], true));
+                    break;
+                case "back":
+                    Input.PressKey(KeyCode.Escape);
+                    break;
+                case "pause":
+                case "resume":
+                    Engine.Pause(words[0] == "pause");
+                    break;
+                case "popup":
+                    MNPopup.Press(string.Join(" ", words.Skip(1)));
+                    break;
+                case "remote":
+                    RemoteSettings.SetInt(words[1], int.Parse(words[2]));
+                    break;
+                case "show":
+                    output = Show();
+                    break;
+                case "quit":
+                    Application.Quit();
+                    break;
+                default:
+                    UnityEngine.Debug.LogWarning("Unknown command: " + string.Join(" ", words));
+                    break;
+            }
+            return output;
+        }
+
+        public static void Quit()
+        {
+            Engine.Quit();
+        }
+
+        static float Number(string text)
+        {
+            return float.Parse(text, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>`gps on ACCURACY [LATITUDE LONGITUDE]` or `gps off`.</summary>
+        static void Gps(string[] words)
+        {
+            bool on = words[1] == "on";
+            Input.location.isEnabledByUser = on;
+            Input.location.status = on ? LocationServiceStatus.Running : LocationServiceStatus.Stopped;
+            if (on)
+            {
+                var data = Input.location.lastData;
+                data.horizontalAccuracy = Number(words[2]);
+                if (words.Length > 4)
+                {
+                    data.latitude = Number(words[3]);
+                    data.longitude = Number(words[4]);
+                }
+                else if (data.latitude == 0 && data.longitude == 0)
+                {
+                    var map = UnityEngine.Object.FindObjectOfType<MapNav>();
+                    data.latitude = map != null ? map.originLatitude : 0;
+                    data.longitude = map != null ? map.originLongitude : 0;
+                }
+                Input.location.lastData = data;
+            }
+        }
+
+        static void Tap(string name)
+        {
+            var go = Find(name);
+            var toggle = go.GetComponent<Toggle>();
+            var button = go.GetComponent<Button>();
+            if (toggle != null && toggle.interactable)
+            {
+                toggle.isOn = !toggle.isOn;
+            }
+            else if (button != null && button.interactable)
+            {
+                button.onClick.Invoke();
+            }
+            else
+            {
+                UnityEngine.Debug.LogWarning(name + " can't be tapped now.");
+            }
+        }
+
+        static void Scroll(GameObject go, float value)
+        {
+            var scrollRect = go.GetComponent<ScrollRect>();
+            if (scrollRect != null)
+            {
+                scrollRect.verticalNormalizedPosition = value;
+            }
+            else
+            {
+                go.GetComponent<Scrollbar>().value = value;
+            }
+        }
+
+        /// <summary>
+        /// Finds an active object by its name, or by "parent/child" where names repeat (each part an
+        /// ancestor of the next); an inactive one only when no active one has the name.
+        /// </summary>
+        public static GameObject Find(string path)
+        {
+            var parts = path.Split('/');
+            var matches = Engine.Roots.SelectMany(All).Where(go => go.name == parts[parts.Length - 1] && HasAncestors(go.transform.parent, parts, parts.Length - 2)).ToList();
+            var found = matches.FirstOrDefault(go => go.activeInHierarchy) ?? matches.FirstOrDefault();
+            if (found == null)
+            {
+                throw new ArgumentException("No object named " + path);
+            }
+            return found;
+        }
+
+        static bool HasAncestors(Transform t, string[] parts, int index)
+        {
+            for (; index >= 0 && t != null; t = t.parent)
+            {
+                if (t.name == parts[index])
+                {
+                    index--;
+                }
+            }
+            return index < 0;
+        }
+
+        static System.Collections.Generic.IEnumerable<GameObject> All(GameObject go)
+        {
+            yield return go;
+            foreach (Transform child in go.transform)
+            {
+                foreach (var descendant in All(child.gameObject))
+                {
+                    yield return descendant;
+                }
+            }
+        }
+
+        /// <summary>The active screen: active objects' texts, inputs, buttons and toggles, and the open popup.</summary>
+        public static string Show()
+        {
+            var text = new StringBuilder();
+            var shown = Engine.Roots.Where(r => r.activeSelf).SelectMany(All).Where(g => g.activeInHierarchy).ToList();
+            foreach (var go in shown)
+            {
+                // A repeated name is shown with its nearest ancestor whose name is not.
+                string name = go.name;
+                for (var up = go.transform.parent; up != null && shown.Count(g => g.name == go.name) > 1; up = up.parent)
+                {
+                    if (shown.Count(g => g.name == up.name) == 1)
+                    {
+                        name = up.name + "/" + go.name;
+                        break;
+                    }
+                }
+                var video = go.GetComponent<VideoPlayer>();
+                if (video != null)
+                {
+                    text.AppendLine("Video " + go.transform.parent.name + (video.clip != null ? ": " + video.clip.name : ""));
+                }
+                var toggle = go.GetComponent<Toggle>();
+                var button = go.GetComponent<Button>();
+                var input = go.GetComponent<InputField>();
+                var label = go.GetComponent<Text>();
+                string disabled = (toggle ?? (Selectable)button) != null && !(toggle ?? (Selectable)button).interactable ? " (disabled)" : "";
+                if (toggle != null)
+                {
+                    text.AppendLine((toggle.isOn ? "[x] " : "[ ] ") + name + disabled);
+                }
+                else if (button != null)
+                {
+                    var caption = go.transform.Find("Text");
+                    text.AppendLine("[" + name + (caption != null ? " \"" + caption.GetComponent<Text>().text + "\"" : "") + "]" + disabled);
+                }
+                else if (input != null)
+                {
+                    text.AppendLine(name + ": " + input.text);
+                }
+                else if (label != null && !string.IsNullOrEmpty(label.text) && go.transform.parent?.GetComponent<Selectable>() == null)
+                {
+                    text.AppendLine(name + ": " + label.text);
+                }
+            }
+            var popup = MNPopup.Current;
+            if (popup != null)
+            {
+                text.AppendLine("Popup: " + popup.title + " | " + popup.message + " | [" + string.Join("] [", popup.Buttons) + "]");
+            }
+            return text.ToString();
+        }
+    }
+}

@@ -1,0 +1,59 @@
+// Stand-in for the Unity engine: UnityEngine.Events (UnityEvent, UnityEvent<T0>, UnityAction).
+// Persistent listeners (what a scene wires) are serialized, so Instantiate copies and remaps their
+// targets; runtime listeners (AddListener) are not.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    [Serializable]
+    public class PersistentCall
+    {
+        [SerializeField] internal Object target;
+        [SerializeField] internal string methodName;
+    }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [SerializeField] List<PersistentCall> persistentCalls = new List<PersistentCall>();
+        [NonSerialized] internal List<Delegate> runtime = new List<Delegate>();
+
+        // A method of the target by name, any visibility: with one parameter it gets the event's
+        // argument, with none it gets nothing.
+        public void AddPersistentListener(Object target, string methodName) =>
+            persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+        public int GetPersistentEventCount() => persistentCalls.Count;
+        public Object GetPersistentTarget(int index) => persistentCalls[index].target;
+        public string GetPersistentMethodName(int index) => persistentCalls[index].methodName;
+
+        public void RemoveAllListeners() => runtime.Clear();
+
+        protected void InvokeAll(object arg, bool hasArg, Action<Delegate> callRuntime)
+        {
+            foreach (var call in persistentCalls.ToArray())
+                if (call.target) Engine.CallListener(call.target, call.methodName, arg, hasArg);
+            foreach (var d in runtime.ToArray()) callRuntime(d);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) => runtime.Add(call);
+        public void RemoveListener(UnityAction call) => runtime.Remove(call);
+        public void Invoke() => InvokeAll(null, false, d => ((UnityAction)d)());
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => runtime.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => runtime.Remove(call);
+        public void Invoke(T0 arg0) => InvokeAll(arg0, true, d => ((UnityAction<T0>)d)(arg0));
+    }
+}
