@@ -36,11 +36,11 @@ namespace Player
                 Login.URL = Server + "/api/";
             }
             BuildPrefabs();
-            Engine.RegisterScene("Loading", Loading);
-            Engine.RegisterScene("Onboarding", Onboarding);
-            Engine.RegisterScene("Main", () => Main(false));
-            Engine.RegisterScene("Map", () => Main(false));
-            Engine.RegisterScene("Collection", () => Main(true));
+            Engine.RegisterScene("Loading", LoadingScene);
+            Engine.RegisterScene("Onboarding", OnboardingScene);
+            Engine.RegisterScene("Main", () => MainScene(false));
+            Engine.RegisterScene("Map", () => MainScene(false));
+            Engine.RegisterScene("Collection", () => MainScene(true));
         }
 
         // ---- shapes ----
@@ -299,7 +299,7 @@ namespace Player
 
         // ---- scenes ----
 
-        public static void Loading()
+        public static void LoadingScene()
         {
             Go("Loading").AddComponent<Loading>();
             Go("Spinner").AddComponent<LoadingRotator>();
@@ -331,7 +331,7 @@ namespace Player
             }
         }
 
-        public static void Onboarding()
+        public static void OnboardingScene()
         {
             var root = Go("Onboarding");
             var nav = root.AddComponent<OnboardingNavigation>();
@@ -393,7 +393,7 @@ namespace Player
             return hotspot;
         }
 
-        public static void Main(bool collectionFirst)
+        public static void MainScene(bool collectionFirst)
         {
             var game = Go("GameController");
             game.tag = "GameController";

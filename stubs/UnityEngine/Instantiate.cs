@@ -79,7 +79,7 @@ namespace UnityEngine
             var list = new List<FieldInfo>();
             for (var t = type; t is not null && t != typeof(object) && !engineBases.Contains(t); t = t.BaseType)
                 list.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(f => !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
+                    .Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
                                 && IsSerializable(f.FieldType)));
             return fieldCache[type] = list.ToArray();
         }
