@@ -177,11 +177,12 @@ namespace Player
             var go = Find(name);
             var toggle = go.GetComponent<Toggle>();
             var button = go.GetComponent<Button>();
-            if (toggle != null && toggle.interactable)
+            // A hidden object is not on the screen: the player can't reach it.
+            if (toggle != null && toggle.interactable && go.activeInHierarchy)
             {
                 toggle.isOn = !toggle.isOn;
             }
-            else if (button != null && button.interactable)
+            else if (button != null && button.interactable && go.activeInHierarchy)
             {
                 button.onClick.Invoke();
             }

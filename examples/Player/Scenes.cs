@@ -342,7 +342,7 @@ namespace Player
             Btn(terms, nav, "TandCs_SetEnglish", "English");
             Btn(terms, nav, "TandCs_SetKorean", "한국어");
             var scrollView = Add<ScrollRect>("TandCs_ScrollView", terms);
-            Label(scrollView.transform, "Terms", "Terms and conditions of the game...");
+            Label(scrollView.transform, "Terms", "Terms and conditions of the game...", "Terms_and_conditions");
             nav.TandCs_Scrollbar = Add<Scrollbar>("TandCs_Scrollbar", terms);
             nav.TandCs_Scrollbar.value = 1;
             scrollView.verticalScrollbar = nav.TandCs_Scrollbar;
@@ -350,6 +350,7 @@ namespace Player
             nav.TandCs_Toggle = Tgl(terms, "TandCs_Toggle", nav, "OnTandCsCheckboxChange", null);
             nav.TandCs_Toggle.interactable = false;
             nav.TandCs_Button = Btn(terms, nav, "TandCs_ValidateButtonAction", "Accept");
+            nav.TandCs_Button.transform.Find("Text").gameObject.AddComponent<Localize>().Term = "Accept_button";
             nav.TandCs_Button.interactable = false;
 
             nav.Language_Panel = Go("Language_Panel", root.transform, false);
@@ -363,7 +364,10 @@ namespace Player
             nav.Lang_Russian = Tgl(languages.transform, "Lang_Russian", nav, "Lang_RU_ToggleAction", languages);
             nav.Lang_Korean = Tgl(languages.transform, "Lang_Korean", nav, "Lang_KO_ToggleAction", languages);
             Label(languages.transform, "Settings", "Settings", "Settings");
-            Btn(languages.transform, nav, "ConfirmLanguageButtonAction", "OK").gameObject.AddComponent<Localize>().Term = "OK_button";
+            Btn(languages.transform, nav, "ConfirmLanguageButtonAction", "OK").transform.Find("Text").gameObject.AddComponent<Localize>().Term = "OK_button";
+            // The questions, which the language toggles reload (JSONLoader on OnLocalizeEvent).
+            var quizData = Go("QuizData").AddComponent<QuizData>();
+            quizData.gameObject.AddComponent<JSONLoader>().Questions = quizData;
 
             nav.CoachSelection_Panel = Go("CoachSelection_Panel", root.transform, false);
             var coaches = nav.CoachSelection_Panel.AddComponent<ToggleGroup>();
@@ -453,10 +457,11 @@ namespace Player
             menu.cam = cam;
             menu.GLV = Go("GLV", map);
             menu.PLV = Go("PLV", map);
-            menu.PLV.transform.position = new Vector3(600, 0, 0);
+            // Placed so that the game's PLV first view (85, -25) lies inside the PLV bounds.
+            menu.PLV.transform.position = new Vector3(200, 0, 0);
             var hotspots = Go("Hotspots", map).transform;
             menu.GLV_Hotspots = Enumerable.Range(1, 3).Select(i => Hotspot(hotspots, "GLV_Hotspot_" + i, i, (ushort)(10315 + i), new Vector3(-60 + 40 * i, 0, -40 * i))).ToList();
-            menu.PLV_Hotspots = Enumerable.Range(1, 3).Select(i => Hotspot(hotspots, "PLV_Hotspot_" + i, 10 + i, (ushort)(10325 + i), new Vector3(560 + 40 * i, 0, 30 * i))).ToList();
+            menu.PLV_Hotspots = Enumerable.Range(1, 3).Select(i => Hotspot(hotspots, "PLV_Hotspot_" + i, 10 + i, (ushort)(10325 + i), new Vector3(160 + 40 * i, 0, 30 * i))).ToList();
 
             var venue = Go("Venue", map);
             var player = Go("Player", map);
