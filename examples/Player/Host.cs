@@ -245,7 +245,7 @@ namespace Player
             }
         }
 
-        /// <summary>The active screen: active objects' texts, inputs, buttons and toggles, and the open popup.</summary>
+        /// <summary>The active screen: active objects' texts, inputs, buttons, toggles, videos and images (size), and the open popup.</summary>
         public static string Show()
         {
             var text = new StringBuilder();
@@ -266,6 +266,11 @@ namespace Player
                 if (video != null)
                 {
                     text.AppendLine("Video " + go.transform.parent.name + (video.clip != null ? ": " + video.clip.name : ""));
+                }
+                var image = go.GetComponent<RawImage>();
+                if (image != null && image.texture != null)
+                {
+                    text.AppendLine(name + ": image " + image.texture.width + "x" + image.texture.height);
                 }
                 var toggle = go.GetComponent<Toggle>();
                 var button = go.GetComponent<Button>();

@@ -208,6 +208,8 @@ namespace Player
         static GameObject BuildCollectionPin(Names name)
         {
             var pin = Go(name.ToString());
+            // A UI element: the collection's vertical layout places it (ForceVerticalLayoutUpgrade).
+            pin.AddComponent<RectTransform>();
             pin.AddComponent<Pin>().PinData = NewPinData(name);
             var button = pin.AddComponent<PinButton>();
             button.PinIcon = Add<Image>("PinIcon", pin.transform);
