@@ -297,4 +297,31 @@ public class GameLoopTests
         game.Frames(2);
         Assert.True(game.Logged("Unexpected end") && life.OnlineDataJson == "" && life.Data == online);
     }
+
+    [Fact]
+    public void BluetoothOffIsTurnedOnStatusChangesRestartRangingAndTheWatchdogTrips()
+    {
+        using var game = OnMap();
+        game.Do("bluetooth POWERED_OFF");
+        Assert.True(game.Logged("EnableBluetooth requested (adapter POWERED_OFF)"));
+        Assert.Equal(BluetoothLowEnergyState.POWERED_ON, BluetoothState.GetBluetoothLEStatus());
+        game.Do("bluetooth RESETTING", "bluetooth POWERED_ON");
+        Assert.False(game.Logged("EnableBluetooth requested (adapter RESETTING)"));
+
+        // The check 3 s after a resume sees the location service now running.
+        int restarts = game.Log.Count(l => l.Contains("iBeaconReceiver: Restart"));
+        game.Do("gps on 10", "pause", "resume");
+        Engine.Frame(3.5f);
+        Assert.Equal(restarts + 1, game.Log.Count(l => l.Contains("iBeaconReceiver: Restart")));
+
+        // The watchdog trips after Timeout seconds unread; each read restarts it.
+        var watchdog = Find<BluetoothMitigator>();
+        Engine.Frame(6);
+        Assert.False(watchdog.CanRestart);
+        Engine.Frame(6);
+        Engine.Frame(6);
+        Assert.True(watchdog.CanRestart);
+        Engine.Frame(0.1f);
+        Assert.False(watchdog.CanRestart);
+    }
 }
