@@ -8,7 +8,7 @@ namespace QRCode
 {
     public class QRCodeEncodeController : MonoBehaviour
     {
-        public enum CodeMode { QR_CODE, EAN_13, EAN_8, CODE_128, CODE_39, DATA_MATRIX, PDF_417, AZTEC }
+        public enum CodeMode { QR_CODE, CODE_128 }
 
         public CodeMode eCodeFormat = CodeMode.QR_CODE;
 
@@ -17,7 +17,7 @@ namespace QRCode
         public Texture2D Encode(string text)
         {
             if (string.IsNullOrEmpty(text)) { Debug.LogError("QRCodeEncodeController: nothing to encode"); return null; }
-            bool linear = eCodeFormat == CodeMode.EAN_13 || eCodeFormat == CodeMode.EAN_8 || eCodeFormat == CodeMode.CODE_128 || eCodeFormat == CodeMode.CODE_39;
+            bool linear = eCodeFormat == CodeMode.CODE_128;
             var writer = new BarcodeWriterPixelData
             {
                 Format = (BarcodeFormat)System.Enum.Parse(typeof(BarcodeFormat), eCodeFormat.ToString()),

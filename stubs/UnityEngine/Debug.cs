@@ -3,14 +3,13 @@ using System;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log }
 
     public static class Debug
     {
         public static void Log(object message) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogException(Exception exception) => Write(LogType.Exception, exception);
         /// <summary>Pauses the editor in the engine; here it is only written to the log.</summary>
         public static void Break() => Write(LogType.Log, "Debug.Break");
 

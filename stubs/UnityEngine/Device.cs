@@ -5,14 +5,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { Escape = 27 }
 
     public enum LocationServiceStatus { Stopped, Initializing, Running, Failed }
 
     public struct LocationInfo
     {
-        public float latitude, longitude, altitude, horizontalAccuracy, verticalAccuracy;
-        public double timestamp;
+        public float latitude, longitude, horizontalAccuracy;
     }
 
     /// <summary>The phone's location service; the host sets isEnabledByUser, status and lastData.</summary>
@@ -21,8 +20,6 @@ namespace UnityEngine
         public bool isEnabledByUser { get; set; }
         public LocationServiceStatus status { get; set; }
         public LocationInfo lastData { get; set; }
-        public void Start(float desiredAccuracyInMeters = 10f, float updateDistanceInMeters = 10f) { if (isEnabledByUser) status = LocationServiceStatus.Running; }
-        public void Stop() => status = LocationServiceStatus.Stopped;
         internal void Reset() { isEnabledByUser = false; status = LocationServiceStatus.Stopped; lastData = default; }
     }
 

@@ -82,7 +82,7 @@ namespace UnityEngine
                 pendingStart.Add(mb);
                 Call(mb, "Awake");
             }
-            if (mb.on && !mb.enabledState && !mb.destroyed && mb.go.activeInHierarchy)
+            if (!mb.enabledState && !mb.destroyed && mb.go.activeInHierarchy)
             {
                 mb.enabledState = true;
                 Call(mb, "OnEnable");
@@ -94,11 +94,6 @@ namespace UnityEngine
             if (!mb.enabledState) return;
             mb.enabledState = false;
             Call(mb, "OnDisable");
-        }
-
-        internal static void EnabledChanged(MonoBehaviour mb)
-        {
-            if (mb.on) EnsureAwake(mb); else Disable(mb);
         }
 
         internal static void ActivationChanged(GameObject go, bool was)

@@ -8,7 +8,6 @@ using System.Linq;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public class PersistentCall
@@ -27,9 +26,6 @@ namespace UnityEngine.Events
         // argument, with none it gets nothing.
         public void AddPersistentListener(Object target, string methodName) =>
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
-        public int GetPersistentEventCount() => persistentCalls.Count;
-        public Object GetPersistentTarget(int index) => persistentCalls[index].target;
-        public string GetPersistentMethodName(int index) => persistentCalls[index].methodName;
 
         public void RemoveAllListeners() => runtime.Clear();
 
@@ -45,15 +41,12 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => runtime.Add(call);
-        public void RemoveListener(UnityAction call) => runtime.Remove(call);
         public void Invoke() => InvokeAll(null, false, d => ((UnityAction)d)());
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) => runtime.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => runtime.Remove(call);
-        public void Invoke(T0 arg0) => InvokeAll(arg0, true, d => ((UnityAction<T0>)d)(arg0));
+        public void Invoke(T0 arg0) => InvokeAll(arg0, true, null); // no runtime listeners
     }
 }

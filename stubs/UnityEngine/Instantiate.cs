@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     internal static class Cloner
     {
-        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, (Vector3 pos, Quaternion rot)? at = null)
+        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
         {
             if (original is null || original.destroyed)
             {
@@ -31,9 +31,8 @@ namespace UnityEngine
                 foreach (var (src, dst) in pairs) CopyFields(src, dst, map, 0);
                 root.name = srcGo.name + "(Clone)";
                 var t = root.tr;
-                if (at is { } a) { t.localPosition = a.pos; t.localRotation = a.rot; }
-                else if (parent is null || worldPositionStays) { t.localPosition = srcGo.tr.position; t.localRotation = srcGo.tr.rotation; }
-                if (parent is not null) t.SetParent(parent, worldPositionStays || at is not null);
+                if (parent is null || worldPositionStays) { t.localPosition = srcGo.tr.position; t.localRotation = srcGo.tr.rotation; }
+                if (parent is not null) t.SetParent(parent, worldPositionStays);
             }
             finally { Engine.building--; }
             Engine.ActivateTree(root);
@@ -50,7 +49,6 @@ namespace UnityEngine
             foreach (var c in src.comps.Skip(1))
             {
                 var d = dst.AddComponent(c.GetType());
-                if (c is Behaviour b) ((Behaviour)d).on = b.on;
                 map[c] = d;
                 pairs.Add((c, d));
             }

@@ -32,18 +32,13 @@ namespace UnityEngine
         public bool isPlaying => playing;
         public int oneShotCount { get; private set; }
         public AudioClip lastOneShotClip { get; private set; }
-        public float lastOneShotVolume { get; private set; }
 
         public void Play() => playing = true;
         public void Stop() => playing = false;
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-        public void PlayOneShot(AudioClip clip, float volumeScale) { oneShotCount++; lastOneShotClip = clip; lastOneShotVolume = volumeScale; }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { oneShotCount++; lastOneShotClip = clip; }
     }
 
-    public class AudioLowPassFilter : Behaviour
-    {
-        public float cutoffFrequency = 5000f;
-    }
+    public class AudioLowPassFilter : Behaviour { }
 
     public class AudioHighPassFilter : Behaviour
     {

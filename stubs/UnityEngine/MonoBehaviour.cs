@@ -9,13 +9,7 @@ namespace UnityEngine
 {
     public class Behaviour : Component
     {
-        internal bool on = true;
-        public bool enabled
-        {
-            get => on;
-            set { if (on == value) return; on = value; if (this is MonoBehaviour mb) Engine.EnabledChanged(mb); }
-        }
-        public bool isActiveAndEnabled => on && go is not null && go.activeInHierarchy;
+        public bool isActiveAndEnabled => go is not null && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -23,16 +17,10 @@ namespace UnityEngine
         internal bool awoken, enabledState, started; // enabledState: OnEnable ran and OnDisable has not
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine is not null) Engine.StopCoroutines(c => c == routine); }
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.routine == routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
-        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking() => Engine.invokes.Any(i => i.owner == this);
-        public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.owner == this && i.method == methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -43,7 +31,6 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal object wait;
         internal int yieldFrame;
-        internal double until;
         internal bool done;
     }
 
@@ -81,8 +68,7 @@ namespace UnityEngine
             if (!more || co.done) { co.done = true; coroutines.Remove(co); return; }
             var y = co.routine.Current;
             co.yieldFrame = frame;
-            if (y is WaitForSeconds w) co.until = Time.now + w.seconds;
-            else if (y is IEnumerator nested && y is not CustomYieldInstruction) y = Run(co.owner, nested);
+            if (y is IEnumerator nested && y is not CustomYieldInstruction) y = Run(co.owner, nested);
             co.wait = y;
         }
 
@@ -92,7 +78,6 @@ namespace UnityEngine
             {
                 return co.wait switch
                 {
-                    WaitForSeconds => frame > co.yieldFrame && Time.now >= co.until,
                     WaitForEndOfFrame => false,
                     CustomYieldInstruction c => !c.keepWaiting,
                     AsyncOperation a => a.isDone,

@@ -15,7 +15,6 @@ namespace UnityEngine
         internal static void Clear() => registered.Clear();
 
         public static Object Load(string path) => Load(path, typeof(Object));
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
         /// <summary>A registered asset of that type, else the text file Resources/path.* as a TextAsset, else null.</summary>
         public static Object Load(string path, Type systemTypeInstance)

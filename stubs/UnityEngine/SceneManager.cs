@@ -2,7 +2,6 @@
 // function; a load replaces the scene at the end of the frame, DontDestroyOnLoad objects stay.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine.SceneManagement
@@ -12,9 +11,6 @@ namespace UnityEngine.SceneManagement
         internal int index;
         public int buildIndex => index;
         public string name => index >= 0 && index < Engine.scenes.Count ? Engine.scenes[index].name : null;
-        public bool isLoaded => index >= 0 && index == Engine.activeScene;
-        public bool IsValid() => index >= 0 && index < Engine.scenes.Count;
-        public GameObject[] GetRootGameObjects() => isLoaded ? Engine.roots.Where(g => !g.dontDestroy).ToArray() : new GameObject[0];
     }
 
     public static class SceneManager
@@ -22,9 +18,7 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex) => Engine.RequestLoad(sceneBuildIndex);
         public static void LoadScene(string sceneName) => Engine.RequestLoad(Engine.SceneIndex(sceneName));
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => Engine.RequestLoad(sceneBuildIndex);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => Engine.RequestLoad(Engine.SceneIndex(sceneName));
         public static Scene GetActiveScene() => new Scene { index = Engine.activeScene };
-        public static int sceneCountInBuildSettings => Engine.scenes.Count;
     }
 }
 

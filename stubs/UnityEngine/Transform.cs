@@ -7,7 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
 
     public class Transform : Component, IEnumerable
     {
@@ -52,7 +51,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 position
         {
             get => parentT is null ? lp : parentT.TransformPoint(lp);
@@ -66,8 +64,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentT is null ? ls : Vector3.Scale(parentT.lossyScale, ls);
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -81,18 +77,12 @@ namespace UnityEngine
         }
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) => Turn(Quaternion.Euler(eulers), relativeTo);
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) => Turn(Quaternion.AngleAxis(angle, axis), relativeTo);
-        void Turn(Quaternion q, Space relativeTo)
-        {
-            if (relativeTo == Space.Self) lr = lr * q; else rotation = q * rotation;
-        }
+        // Rotations are in local space.
+        public void Rotate(float xAngle, float yAngle, float zAngle) => lr = lr * Quaternion.Euler(xAngle, yAngle, zAngle);
+        public void Rotate(Vector3 axis, float angle) => lr = lr * Quaternion.AngleAxis(angle, axis);
 
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform root { get { var t = this; while (t.parentT is not null) t = t.parentT; return t; } }
-        public bool IsChildOf(Transform p) { for (var t = this; t is not null; t = t.parentT) if (ReferenceEquals(t, p)) return true; return false; }
 
         // A child by name, or a path "a/b" below this transform; inactive children are found too.
         public Transform Find(string n)
@@ -103,14 +93,11 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() => parentT is not null ? parentT.children.IndexOf(this) : Math.Max(0, Engine.roots.IndexOf(go));
         public void SetSiblingIndex(int index)
         {
             if (parentT is not null) Move(parentT.children, this, index);
             else if (Engine.roots.Contains(go)) Move(Engine.roots, go, index);
         }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         static void Move<T>(List<T> list, T item, int index)
         {
             list.Remove(item);
@@ -126,11 +113,8 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         internal RectTransform() { }
-        [field: SerializeField] public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        [field: SerializeField] public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         [field: SerializeField] public Vector2 anchoredPosition { get; set; }
         [field: SerializeField] public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         [field: SerializeField] public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
     }
 }

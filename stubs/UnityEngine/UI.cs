@@ -90,7 +90,6 @@ namespace UnityEngine.UI
             }
         }
         public float verticalNormalizedPosition { get => m_NormalizedPosition.y; set => normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
-        public float horizontalNormalizedPosition { get => m_NormalizedPosition.x; set => normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
     }
 
     public class InputField : Selectable
@@ -145,7 +144,6 @@ namespace UnityEngine.UI
             {
                 if (!(child is RectTransform rt) || !rt.gameObject.activeSelf) continue;
                 Vector2 size = rt.sizeDelta;
-                rt.anchorMin = rt.anchorMax = new Vector2(0, 1);
                 rt.anchoredPosition = new Vector2(rt.pivot.x * size.x, -(y + (1 - rt.pivot.y) * size.y));
                 y += size.y + group.spacing;
             }

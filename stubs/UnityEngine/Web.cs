@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    /// <summary>GET, or POST when postData is given; a coroutine yielding it resumes once isDone.</summary>
+    /// <summary>GET, or POST when postData is given; a coroutine yielding it resumes once done.</summary>
     public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient();
@@ -18,12 +18,9 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             Task.Run(() => Send(url, postData, headers));
         }
 
-        public string url { get; }
-        public bool isDone => done;
         /// <summary>null on a 2xx answer, else e.g. "404 Not Found" or the failure's message.</summary>
         public string error => done ? errorText : null;
         public string text => done ? body ?? "" : "";
