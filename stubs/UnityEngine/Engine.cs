@@ -258,33 +258,30 @@ namespace UnityEngine
             return methods[(type, name, argc)] = m;
         }
 
-        // Calls the method with no parameter or with one (preferring the one that takes the argument,
-        // when there is one). Exceptions are logged, as the engine does, and do not propagate.
-        internal static bool CallWithArgument(object target, string name, object value, bool hasValue)
+        // The method with one parameter (preferred when there is an argument, which it gets, or its
+        // type's default) or with none; null when the target has neither.
+        static (MethodInfo method, object[] args) Pick(object target, string name, object value, bool hasValue)
         {
             var one = FindMethod(target.GetType(), name, 1);
             var none = FindMethod(target.GetType(), name, 0);
-            if (one is not null && (hasValue || none is null))
-            {
-                var p = one.GetParameters()[0].ParameterType;
-                if (value is null && p.IsValueType) value = Activator.CreateInstance(p);
-                return Invoke(target, one, value);
-            }
-            return none is not null && Invoke(target, none);
+            if (one is null || !hasValue && none is not null) return (none, Array.Empty<object>());
+            var p = one.GetParameters()[0].ParameterType;
+            return (one, new[] { value ?? (p.IsValueType ? Activator.CreateInstance(p) : null) });
+        }
+
+        // A message: exceptions are logged, as the engine does, and do not propagate.
+        internal static bool CallWithArgument(object target, string name, object value, bool hasValue)
+        {
+            var (m, args) = Pick(target, name, value, hasValue);
+            return m is not null && Invoke(target, m, args);
         }
 
         // A persistent UnityEvent listener: like a message, but its exceptions reach the caller.
         internal static void CallListener(object target, string name, object value, bool hasValue)
         {
-            var one = FindMethod(target.GetType(), name, 1);
-            var none = FindMethod(target.GetType(), name, 0);
-            if (one is null && none is null) { Debug.LogError("UnityEvent: no method " + name + " on " + target); return; }
-            if (one is not null && (hasValue || none is null))
-            {
-                var p = one.GetParameters()[0].ParameterType;
-                one.Invoke(target, BindingFlags.DoNotWrapExceptions, null, new[] { value ?? (p.IsValueType ? Activator.CreateInstance(p) : null) }, null);
-            }
-            else none.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);
+            var (m, args) = Pick(target, name, value, hasValue);
+            if (m is null) { Debug.LogError("UnityEvent: no method " + name + " on " + target); return; }
+            m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
         }
 
         internal static bool Call(object target, string name, params object[] args)

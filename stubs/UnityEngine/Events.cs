@@ -20,33 +20,37 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [SerializeField] List<PersistentCall> persistentCalls = new List<PersistentCall>();
-        [NonSerialized] internal List<Delegate> runtime = new List<Delegate>();
 
         // A method of the target by name, any visibility: with one parameter it gets the event's
         // argument, with none it gets nothing.
         public void AddPersistentListener(Object target, string methodName) =>
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
 
-        public void RemoveAllListeners() => runtime.Clear();
-
-        protected void InvokeAll(object arg, bool hasArg, Action<Delegate> callRuntime)
+        protected void InvokePersistent(object arg, bool hasArg)
         {
             foreach (var call in persistentCalls.ToArray())
                 if (call.target) Engine.CallListener(call.target, call.methodName, arg, hasArg);
-            foreach (var d in runtime.ToArray()) callRuntime(d);
         }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
+        [NonSerialized] List<UnityAction> runtime = new List<UnityAction>();
+
         public void AddListener(UnityAction call) => runtime.Add(call);
-        public void Invoke() => InvokeAll(null, false, d => ((UnityAction)d)());
+        public void RemoveAllListeners() => runtime.Clear();
+
+        public void Invoke()
+        {
+            InvokePersistent(null, false);
+            foreach (var call in runtime.ToArray()) call();
+        }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void Invoke(T0 arg0) => InvokeAll(arg0, true, null); // no runtime listeners
+        public void Invoke(T0 arg0) => InvokePersistent(arg0, true);
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         internal Transform tr;
         internal bool self = true, isPrefab, dontDestroy;
         string tagName = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, (Type[])null) { }

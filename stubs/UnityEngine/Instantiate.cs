@@ -41,7 +41,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
-            var dst = new GameObject(src.name, src.tr.GetType()) { tag = src.tag, layer = src.layer };
+            var dst = new GameObject(src.name, src.tr.GetType()) { tag = src.tag };
             dst.self = src.self;
             map[src] = dst;
             map[src.tr] = dst.tr;
@@ -70,13 +70,14 @@ namespace UnityEngine
             { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform) };
 
         // Public and [SerializeField] instance fields, not [NonSerialized] or readonly, of a serializable
-        // type; never properties or events (an event's field is private).
+        // type, base class first; never properties or events (an event's field is private). JsonUtility
+        // follows the same rules.
         internal static FieldInfo[] SerializedFields(Type type)
         {
             if (fieldCache.TryGetValue(type, out var fs)) return fs;
             var list = new List<FieldInfo>();
             for (var t = type; t is not null && t != typeof(object) && !engineBases.Contains(t); t = t.BaseType)
-                list.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                list.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
                                 && IsSerializable(f.FieldType)));
             return fieldCache[type] = list.ToArray();
@@ -85,16 +86,20 @@ namespace UnityEngine
         internal static bool IsSerializable(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
-            if (t.IsArray) return t.GetArrayRank() == 1 && IsElement(t.GetElementType());
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsElement(t.GetGenericArguments()[0]);
-            if (typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.ContainsGenericParameters) return false;
+            var e = ElementType(t);
+            if (e is not null) return ElementType(e) is null && IsSerializable(e);
+            if (t.IsArray || typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.ContainsGenericParameters) return false;
             var ns = t.Namespace ?? "";
             if (ns == "System" || ns.StartsWith("System.")) return false;
             return t.IsDefined(typeof(SerializableAttribute), false) || ns.StartsWith("UnityEngine");
         }
 
-        static bool IsElement(Type e) =>
-            !e.IsArray && !(e.IsGenericType && e.GetGenericTypeDefinition() == typeof(List<>)) && IsSerializable(e);
+        // The element type of a one-dimensional array or a List<T>, else null.
+        internal static Type ElementType(Type t)
+        {
+            if (t.IsArray) return t.GetArrayRank() == 1 ? t.GetElementType() : null;
+            return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+        }
 
         static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)
         {

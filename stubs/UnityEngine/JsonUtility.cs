@@ -60,40 +60,6 @@ namespace UnityEngine
             JsonConvert.PopulateObject(json, objectToOverwrite, settings);
         }
 
-        internal static bool IsSerializableType(Type t)
-        {
-            if (t.IsPrimitive) return t != typeof(IntPtr) && t != typeof(UIntPtr);
-            if (t == typeof(string) || t.IsEnum || typeof(Object).IsAssignableFrom(t)) return true;
-            Type e = ElementType(t);
-            if (e != null) return ElementType(e) == null && IsSerializableType(e);
-            if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || t.Assembly == typeof(object).Assembly) return false;
-            if (t.Assembly == typeof(Object).Assembly && t.IsValueType) return true;
-            return t.IsDefined(typeof(SerializableAttribute), false);
-        }
-
-        internal static Type ElementType(Type t)
-        {
-            if (t.IsArray) return t.GetArrayRank() == 1 ? t.GetElementType() : null;
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return t.GetGenericArguments()[0];
-            return null;
-        }
-
-        internal static IEnumerable<FieldInfo> SerializedFields(Type type)
-        {
-            var chain = new List<Type>();
-            for (Type t = type; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
-            {
-                if (typeof(Object).IsAssignableFrom(t) && t.Assembly == typeof(Object).Assembly) break;
-                chain.Insert(0, t);
-            }
-            var seen = new HashSet<string>();
-            foreach (Type t in chain)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
-                        && IsSerializableType(f.FieldType) && seen.Add(f.Name))
-                        yield return f;
-        }
-
         sealed class FieldResolver : DefaultContractResolver
         {
             static readonly ObjectRefConverter refConverter = new ObjectRefConverter();
@@ -118,14 +84,16 @@ namespace UnityEngine
             protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization ms)
             {
                 var list = new List<JsonProperty>();
-                foreach (FieldInfo f in SerializedFields(type))
+                var seen = new HashSet<string>();
+                foreach (FieldInfo f in Cloner.SerializedFields(type))
                 {
+                    if (!seen.Add(f.Name)) continue;
                     JsonProperty p = CreateProperty(f, ms);
                     p.PropertyName = f.Name;
                     p.Readable = p.Writable = true;
                     p.Ignored = false;
                     p.ValueProvider = new DefaultingProvider(p.ValueProvider, f.FieldType);
-                    Type e = ElementType(f.FieldType);
+                    Type e = Cloner.ElementType(f.FieldType);
                     if (typeof(Object).IsAssignableFrom(f.FieldType)) p.Converter = refConverter;
                     else if (e != null && typeof(Object).IsAssignableFrom(e)) p.ItemConverter = refConverter;
                     list.Add(p);
@@ -146,7 +114,7 @@ namespace UnityEngine
                 if (v != null) return v;
                 if (type == typeof(string)) return "";
                 if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
-                if (ElementType(type) != null) return Activator.CreateInstance(type);
+                if (Cloner.ElementType(type) != null) return Activator.CreateInstance(type);
                 return null;
             }
         }

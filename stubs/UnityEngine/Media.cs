@@ -6,12 +6,9 @@ namespace UnityEngine
     /// <summary>Keeps the set triggers, floats and the last played state for the host and tests to read.</summary>
     public class Animator : Behaviour
     {
-        List<string> setTriggers;
-        Dictionary<string, float> floatValues;
-
         /// <summary>Triggers set and not reset, in the order they were set.</summary>
-        public List<string> triggers => setTriggers ??= new List<string>();
-        public Dictionary<string, float> floats => floatValues ??= new Dictionary<string, float>();
+        public List<string> triggers { get; } = new List<string>();
+        public Dictionary<string, float> floats { get; } = new Dictionary<string, float>();
         public string lastTrigger { get; private set; }
         public string playedState { get; private set; }
 

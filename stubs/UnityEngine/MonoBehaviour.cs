@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Behaviour and MonoBehaviour (enabled, coroutines, Invoke /
+// Stand-in for the Unity engine: Behaviour and MonoBehaviour (coroutines, Invoke /
 // InvokeRepeating / CancelInvoke, print) and the engine's coroutine and invoke schedulers.
 using System;
 using System.Collections;
@@ -68,7 +68,7 @@ namespace UnityEngine
             if (!more || co.done) { co.done = true; coroutines.Remove(co); return; }
             var y = co.routine.Current;
             co.yieldFrame = frame;
-            if (y is IEnumerator nested && y is not CustomYieldInstruction) y = Run(co.owner, nested);
+            if (y is IEnumerator nested) y = Run(co.owner, nested);
             co.wait = y;
         }
 
