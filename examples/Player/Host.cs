@@ -250,13 +250,14 @@ namespace Player
         {
             var text = new StringBuilder();
             var shown = Engine.Roots.Where(r => r.activeSelf).SelectMany(All).Where(g => g.activeInHierarchy).ToList();
+            var counts = shown.GroupBy(g => g.name).ToDictionary(g => g.Key, g => g.Count());
             foreach (var go in shown)
             {
                 // A repeated name is shown with its nearest ancestor whose name is not.
                 string name = go.name;
-                for (var up = go.transform.parent; up != null && shown.Count(g => g.name == go.name) > 1; up = up.parent)
+                for (var up = go.transform.parent; up != null && counts[go.name] > 1; up = up.parent)
                 {
-                    if (shown.Count(g => g.name == up.name) == 1)
+                    if (counts[up.name] == 1)
                     {
                         name = up.name + "/" + go.name;
                         break;
@@ -276,7 +277,8 @@ namespace Player
                 var button = go.GetComponent<Button>();
                 var input = go.GetComponent<InputField>();
                 var label = go.GetComponent<Text>();
-                string disabled = (toggle ?? (Selectable)button) != null && !(toggle ?? (Selectable)button).interactable ? " (disabled)" : "";
+                var selectable = go.GetComponent<Selectable>();
+                string disabled = selectable != null && !selectable.interactable ? " (disabled)" : "";
                 if (toggle != null)
                 {
                     text.AppendLine((toggle.isOn ? "[x] " : "[ ] ") + name + disabled);

@@ -73,11 +73,11 @@ namespace Player
         }
 
         /// <summary>A button named after the method it calls, wired to it as a scene would.</summary>
-        static Button Btn(Transform parent, UnityEngine.Object target, string method, string label = null)
+        static Button Btn(Transform parent, UnityEngine.Object target, string method, string label = null, string term = null)
         {
             var button = Add<Button>(method, parent);
             button.onClick.AddPersistentListener(target, method);
-            Label(button.transform, "Text", label ?? method);
+            Label(button.transform, "Text", label ?? method, term);
             return button;
         }
 
@@ -351,8 +351,7 @@ namespace Player
             scrollView.onValueChanged.AddPersistentListener(nav, "OnTandCsScrollChange");
             nav.TandCs_Toggle = Tgl(terms, "TandCs_Toggle", nav, "OnTandCsCheckboxChange", null);
             nav.TandCs_Toggle.interactable = false;
-            nav.TandCs_Button = Btn(terms, nav, "TandCs_ValidateButtonAction", "Accept");
-            nav.TandCs_Button.transform.Find("Text").gameObject.AddComponent<Localize>().Term = "Accept_button";
+            nav.TandCs_Button = Btn(terms, nav, "TandCs_ValidateButtonAction", "Accept", "Accept_button");
             nav.TandCs_Button.interactable = false;
 
             nav.Language_Panel = Go("Language_Panel", root.transform, false);
@@ -366,7 +365,7 @@ namespace Player
             nav.Lang_Russian = Tgl(languages.transform, "Lang_Russian", nav, "Lang_RU_ToggleAction", languages);
             nav.Lang_Korean = Tgl(languages.transform, "Lang_Korean", nav, "Lang_KO_ToggleAction", languages);
             Label(languages.transform, "Settings", "Settings", "Settings");
-            Btn(languages.transform, nav, "ConfirmLanguageButtonAction", "OK").transform.Find("Text").gameObject.AddComponent<Localize>().Term = "OK_button";
+            Btn(languages.transform, nav, "ConfirmLanguageButtonAction", "OK", "OK_button");
             // The questions, which the language toggles reload (JSONLoader on OnLocalizeEvent).
             var quizData = Go("QuizData").AddComponent<QuizData>();
             quizData.gameObject.AddComponent<JSONLoader>().Questions = quizData;
