@@ -170,11 +170,11 @@ public class MenuNavigation : GenericSingletonClass<MenuNavigation> {
 		// deactivate the origin scene game objects
 		switch (PrevScene) {
 			case ComingFroms.Map:
-				foreach (GameObject obj in CollectionSceneObjects)
+				foreach (GameObject obj in MapSceneObjects)
 					obj.SetActive(false);
 				break;
 			case ComingFroms.Collection:
-				foreach (GameObject obj in MapSceneObjects)
+				foreach (GameObject obj in CollectionSceneObjects)
 					obj.SetActive(false);
 				break;
 		}
@@ -196,11 +196,11 @@ public class MenuNavigation : GenericSingletonClass<MenuNavigation> {
 		// deactivate the origin scene game objects
 		switch (PrevScene) {
 			case ComingFroms.Map:
-				foreach (GameObject obj in CollectionSceneObjects)
+				foreach (GameObject obj in MapSceneObjects)
 					obj.SetActive(false);
 				break;
 			case ComingFroms.Collection:
-				foreach (GameObject obj in MapSceneObjects)
+				foreach (GameObject obj in CollectionSceneObjects)
 					obj.SetActive(false);
 				break;
 		}

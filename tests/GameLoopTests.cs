@@ -47,6 +47,9 @@ public class GameLoopTests
         return life;
     }
 
+    // Remote settings for every hotspot, through the remote-settings service.
+    static void RemoteAll(TestGame game, string settings) => game.Do("remote OnlineDataJson {" + settings.Replace('\'', '"') + "}", "wait 0.05");
+
     // A spawn on GLV_Hotspot_1 with 5 s of its period left.
     static Lifecycle Spawned(TestGame game, string settings = Certain)
     {
@@ -78,17 +81,19 @@ public class GameLoopTests
         using var game = OnMap();
         var stats = Spot<Stats>(1);
         int spawns = stats.ActivationCount, commons = stats.CommonCount, rares = stats.RareCount;
-        var life = Remote(game, 1, "'Seconds':1,'ChanceOfSpawn':100" + Commons);
+        var life = Spot<Lifecycle>(1);
+        RemoteAll(game, "'Seconds':1,'ChanceOfSpawn':100" + Commons);
+        Assert.All(Enumerable.Range(1, 3), i => Assert.Equal(1000, Spot<Lifecycle>(i).Data.SpawnEvery()));
         game.Until(() => stats.ActivationCount == spawns + 2, 3);
         var pin = OnMapPin(1);
         Assert.Matches("^1_" + life.GetSpawnIteration() + "_" + pin.Name + @"_\d{14}$", pin.UniqueID);
         Assert.True(pin.Pieces.Count(p => p.Offered) == 1 && game.Do("show").Contains("OnTap \"" + pin.Name) && stats.CommonCount == commons + 2 && stats.RareCount == rares);
 
-        Remote(game, 1, "'Seconds':1,'ChanceOfSpawn':0");
+        RemoteAll(game, "'Seconds':1,'ChanceOfSpawn':0");
         game.Until(() => OnMapPin(1) == null, 2);
 
         // Countdown and radial fill on a 90 s period.
-        Remote(game, 1, "'Minutes':1,'Seconds':30");
+        RemoteAll(game, "'Minutes':1,'Seconds':30");
         var spot = Spot<Transform>(1);
         game.Until(() => TimeSpan.TryParseExact(spot.Find("Countdown").GetComponent<Text>().text, @"mm\:ss", null, out var t) && Math.Abs(t.TotalMilliseconds - life.GetRemainingTime()) < 1600, 3);
         Assert.InRange(spot.Find("RadialTimer").GetComponent<Image>().fillAmount - life.GetAge() * 7 / 9, 0.1f, 0.12f);
@@ -177,7 +182,9 @@ public class GameLoopTests
         Spot<Lifecycle>(2).OnlineDataJson = Remote(again, 1, Certain).OnlineDataJson;
         again.Frames(2);
         Assert.True(OnMapPin(1) == null && OnMapPin(2) != null);
-        Assert.Equal(show, again.Do("tap GoToPinsCollectionScene", "show"));
+        // The same screen; the sounds differ with the time since the start.
+        Func<string, string> silent = s => string.Join("\n", s.Split('\n').Where(l => !l.Contains(" plays ") && !l.Contains(" played ")));
+        Assert.Equal(silent(show), silent(again.Do("tap GoToPinsCollectionScene", "show")));
     }
 
     [Fact]

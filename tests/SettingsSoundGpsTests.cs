@@ -62,7 +62,7 @@ namespace Tests
             using (game = game.Restart())
             {
                 Assert.Contains("[x] CoachF_Toggle", game.Do("tap GoToSettingsScene", "show"));
-                Assert.Contains("Video Coach_F(Clone)", game.Do("tap DebugPopQuestion", "show"));
+                Assert.Contains("Video Coach_F(Clone)", game.Do("tap GoToMapScene", "tap DebugPopQuestion", "show"));
             }
         }
 
@@ -75,8 +75,9 @@ namespace Tests
                 Assert.True(audio.MusicAudioSource.isPlaying && audio.MusicAudioSource.volume < 0.01f);
                 game.Until(() => audio.MusicAudioSource.volume == 1);
                 Assert.True(audio.BirdsAudioSource.isPlaying && audio.BirdsAudioSource.volume == 0.15f);
+                var car = Find<CarAudio>().AudioSource;
                 game.Do("tap GoToSettingsScene");
-                Assert.True(audio.SFXAudioSource.lastOneShotClip.name == "PageTurn" && Find<CarAudio>().AudioSource.isPlaying);
+                Assert.True(audio.SFXAudioSource.lastOneShotClip.name == "PageTurn" && car.isPlaying);
                 var filter = Find<LowPassCameraHeight>();
                 filter.RTSCamera.scrollValue = 0.5f;
                 game.Frames(1);
@@ -85,17 +86,17 @@ namespace Tests
             using (var game = OnMap(soundOn: false))
             {
                 var audio = Find<AudioManager>();
-                game.Do("wait 0.5", "tap GoToSettingsScene", "tap GoToMapScene");
                 var car = Find<CarAudio>().AudioSource;
+                game.Do("wait 0.5", "tap GoToSettingsScene", "tap GoToMapScene");
                 Assert.True(audio.MusicAudioSource.volume + audio.BirdsAudioSource.volume + audio.SFXAudioSource.oneShotCount == 0 && !car.isPlaying);
 
                 // Cars and effects read the setting as they go.
                 UserSettingsManager.Instance.Settings().SoundOn = true;
-                game.Do("tap GoToSettingsScene");
-                Assert.True(car.isPlaying && audio.SFXAudioSource.oneShotCount == 1);
+                game.Do("tap GoToSettingsScene", "tap GoToMapScene");
+                Assert.True(car.isPlaying && audio.SFXAudioSource.oneShotCount == 2);
                 UserSettingsManager.Instance.Settings().SoundOn = false;
-                game.Do("tap GoToMapScene");
-                Assert.True(!car.isPlaying && audio.SFXAudioSource.oneShotCount == 1);
+                game.Do("tap GoToSettingsScene", "tap GoToMapScene");
+                Assert.True(!car.isPlaying && audio.SFXAudioSource.oneShotCount == 2);
             }
         }
 

@@ -90,7 +90,7 @@ namespace Tests
                 AssertView(menu.cam, -190, 190, -380, 330, -170, -300, 0.327f);
 
                 string show = game.Do("tap GoToLinksScene", "show");
-                Assert.True(show.Contains("[NorritroOrg") && Disabled(show, "GoToLinksScene"));
+                Assert.True(show.Contains("[NorritroOrg") && !show.Contains("[StartFollowingPlayer") && Disabled(show, "GoToLinksScene"));
                 Assert.Same(AudioManager.Instance.PageTurn, sfx.lastOneShotClip);
 
                 show = game.Do("tap GoToSettingsScene", "show");
@@ -126,9 +126,11 @@ namespace Tests
             using (var game = OnMap(new UserSettings { SoundOn = false }))
             {
                 string show = game.Do("tap GoToPinsCollectionScene", "tap GoToLinksScene", "show");
-                Assert.True(show.Contains("[NorritroOrg") && !show.Contains("[StartFollowingPlayer"));
+                Assert.True(show.Contains("[NorritroOrg") && !show.Contains("NoPinsHint") && !show.Contains("[StartFollowingPlayer"));
 
-                show = game.Do("tap GoToSettingsScene", "tap GoToPrevScene", "show");
+                show = game.Do("tap GoToSettingsScene", "show");
+                Assert.True(show.Contains("[LoadMap") && !show.Contains("NoPinsHint"));
+                show = game.Do("tap GoToPrevScene", "show");
                 Assert.True(show.Contains("NoPinsHint") && !show.Contains("[LoadMap") && !show.Contains("[StartFollowingPlayer") && Disabled(show, "GoToPinsCollectionScene"));
 
                 show = game.Do("tap GoToMapScene", "tap GoToLinksScene", "tap GoToPrevScene", "show");

@@ -122,10 +122,10 @@ namespace Player
                     MNPopup.Press(string.Join(" ", words.Skip(1)));
                     break;
                 case "remote":
-                    RemoteSettings.SetInt(words[1], int.Parse(words[2]));
+                    RemoteSettings.Set(words[1], rest);
                     break;
                 case "show":
-                    output = Show();
+                    output = words.Length > 1 ? Show(words[1]) : Show();
                     break;
                 case "quit":
                     Application.Quit();
@@ -245,7 +245,10 @@ namespace Player
             }
         }
 
-        /// <summary>The active screen: active objects' texts, inputs, buttons, toggles, videos and images (size), and the open popup.</summary>
+        /// <summary>
+        /// The active screen: active objects' texts, inputs, buttons, toggles, videos, images (size, sprite, fill),
+        /// playing sounds and the one-shots since the last show, animations, the high-pass cutoff, and the open popup.
+        /// </summary>
         public static string Show()
         {
             var text = new StringBuilder();
@@ -272,6 +275,27 @@ namespace Player
                 if (image != null && image.texture != null)
                 {
                     text.AppendLine(name + ": image " + image.texture.width + "x" + image.texture.height);
+                }
+                var audio = go.GetComponent<AudioSource>();
+                if (audio != null && (audio.isPlaying || audio.oneShots.Count > 0))
+                {
+                    text.AppendLine(name + ":" + (audio.isPlaying ? " plays " + audio.clip?.name + " at volume " + Format(audio.volume) : "") + (audio.oneShots.Count > 0 ? " played " + string.Join(", ", audio.oneShots.Select(c => c.name)) : ""));
+                    audio.oneShots.Clear();
+                }
+                var animator = go.GetComponent<Animator>();
+                if (animator != null && (animator.lastTrigger != null || animator.playedState != null))
+                {
+                    text.AppendLine(name + ": animation " + string.Join(", ", new[] { animator.lastTrigger, animator.playedState }.Where(s => s != null)));
+                }
+                var picture = go.GetComponent<Image>();
+                if (picture != null && (picture.sprite != null || picture.fillAmount < 1))
+                {
+                    text.AppendLine(name + ":" + (picture.sprite != null ? " sprite " + picture.sprite.name : "") + (picture.fillAmount < 1 ? " fill " + Format(picture.fillAmount) : ""));
+                }
+                var filter = go.GetComponent<AudioHighPassFilter>();
+                if (filter != null)
+                {
+                    text.AppendLine(name + ": high-pass cutoff " + Format(filter.cutoffFrequency) + " Hz");
                 }
                 var toggle = go.GetComponent<Toggle>();
                 var button = go.GetComponent<Button>();
@@ -303,6 +327,27 @@ namespace Player
                 text.AppendLine("Popup: " + popup.title + " | " + popup.message + " | [" + string.Join("] [", popup.Buttons) + "]");
             }
             return text.ToString();
+        }
+
+        /// <summary>`show NAME`: each object of that name, its position, rotation and scale, and a raw image's uvRect.</summary>
+        public static string Show(string name)
+        {
+            var text = new StringBuilder();
+            foreach (var go in Engine.Roots.SelectMany(All).Where(g => g.name == name))
+            {
+                var t = go.transform;
+                var raw = go.GetComponent<RawImage>();
+                var uv = raw != null ? raw.uvRect : default;
+                text.AppendLine(name + (go.activeInHierarchy ? "" : " (hidden)") + ": position " + Format(t.position.x, t.position.y, t.position.z) + " rotation " + Format(t.eulerAngles.x, t.eulerAngles.y, t.eulerAngles.z)
+                    + " scale " + Format(t.localScale.x, t.localScale.y, t.localScale.z) + (raw != null ? " uvRect " + Format(uv.x, uv.y, uv.width, uv.height) : ""));
+            }
+            return text.ToString();
+        }
+
+        static string Format(params float[] values)
+        {
+            string list = string.Join(", ", values.Select(v => v.ToString("0.###", CultureInfo.InvariantCulture)));
+            return values.Length > 1 ? "(" + list + ")" : list;
         }
     }
 }

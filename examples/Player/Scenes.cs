@@ -463,6 +463,15 @@ namespace Player
             var hotspots = Go("Hotspots", map).transform;
             menu.GLV_Hotspots = Enumerable.Range(1, 3).Select(i => Hotspot(hotspots, "GLV_Hotspot_" + i, i, (ushort)(10315 + i), new Vector3(-60 + 40 * i, 0, -40 * i))).ToList();
             menu.PLV_Hotspots = Enumerable.Range(1, 3).Select(i => Hotspot(hotspots, "PLV_Hotspot_" + i, 10 + i, (ushort)(10325 + i), new Vector3(160 + 40 * i, 0, 30 * i))).ToList();
+            // As the scene's remote-settings component does: the remote hotspot settings go to every hotspot.
+            var lifecycles = menu.GLV_Hotspots.Concat(menu.PLV_Hotspots).Select(h => h.GetComponent<Lifecycle>()).ToList();
+            RemoteSettings.Updated += () =>
+            {
+                if (RemoteSettings.HasKey("OnlineDataJson"))
+                {
+                    lifecycles.ForEach(life => life.OnlineDataJson = RemoteSettings.GetString("OnlineDataJson"));
+                }
+            };
 
             var venue = Go("Venue", map);
             var player = Go("Player", map);
@@ -487,6 +496,7 @@ namespace Player
                 car.AddComponent<CarPath>();
                 car.AddComponent<CarFacingForward>();
                 car.AddComponent<CarAudio>().AudioSource = car.AddComponent<AudioSource>();
+                car.GetComponent<AudioSource>().clip = new AudioClip { name = "CarEngine" };
                 return car;
             }) };
 

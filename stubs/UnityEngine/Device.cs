@@ -54,14 +54,15 @@ namespace UnityEngine
     {
         public delegate void UpdatedEventHandler();
         public static event UpdatedEventHandler Updated;
-        static readonly Dictionary<string, int> values = new Dictionary<string, int>();
+        static readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static int GetInt(string key) => GetInt(key, 0);
-        public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out int v) ? v : defaultValue;
+        public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue;
+        public static string GetString(string key) => values.TryGetValue(key, out string v) ? v : "";
 
         /// <summary>Host: sets the key, then raises Updated as a remote update would.</summary>
-        public static void SetInt(string key, int value) { values[key] = value; Updated?.Invoke(); }
+        public static void Set(string key, string value) { values[key] = value; Updated?.Invoke(); }
         internal static void Reset() { values.Clear(); Updated = null; }
     }
 

@@ -19,7 +19,7 @@ namespace UnityEngine
         public void Play(string stateName) => playedState = stateName;
     }
 
-    /// <summary>Keeps clip, volume and whether it plays; one-shots are counted, with the last one kept.</summary>
+    /// <summary>Keeps clip, volume and whether it plays; one-shots are counted and kept, the last one apart.</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
@@ -29,10 +29,12 @@ namespace UnityEngine
         public bool isPlaying => playing;
         public int oneShotCount { get; private set; }
         public AudioClip lastOneShotClip { get; private set; }
+        /// <summary>The one-shot clips played, till the host empties the list.</summary>
+        public List<AudioClip> oneShots { get; } = new List<AudioClip>();
 
         public void Play() => playing = true;
         public void Stop() => playing = false;
-        public void PlayOneShot(AudioClip clip, float volumeScale) { oneShotCount++; lastOneShotClip = clip; }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { oneShotCount++; lastOneShotClip = clip; oneShots.Add(clip); }
     }
 
     public class AudioLowPassFilter : Behaviour { }
