@@ -32,10 +32,9 @@ public class ActivateOnGPSFix : MonoBehaviour {
 			}
 			// Smooths toward the new reading by deltaTime each frame; at 60 fps that is about 1/60
 			// of the gap per frame.
-			error = Mathf.Lerp(preError, error, Time.deltaTime);
+			preError = Mathf.Lerp(preError, error, Time.deltaTime);
 
-			Anim.SetFloat("error",error);
-			preError = error;
+			Anim.SetFloat("error",preError);
 		}
 	}
 }

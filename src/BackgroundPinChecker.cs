@@ -50,7 +50,7 @@ public class BackgroundPinChecker : MonoBehaviour
     {
         string deviceID = SystemInfo.deviceUniqueIdentifier;
         string _hash = PinChecker.Md5Sum(deviceID + _pinData.Name + saltMD5_PinChecker + _pinData.UniqueID);            // Creates the hash key for our URL
-        string requesturl = pinCheckerBaseURL + "?deviceID=" + deviceID + "&pinName=" + _pinData.Name + "&pinUniqueID=" + _pinData.UniqueID + "&nbreMaxCollect=" + _pinData.NbreMaxCollect + "&hash=" + _hash;
+        string requesturl = pinCheckerBaseURL + "?deviceID=" + System.Uri.EscapeDataString(deviceID) + "&pinName=" + _pinData.Name + "&pinUniqueID=" + System.Uri.EscapeDataString(_pinData.UniqueID) + "&nbreMaxCollect=" + _pinData.NbreMaxCollect + "&hash=" + _hash;
         PinChecker.PinCheckerData pinCheckerData = new PinChecker.PinCheckerData();
 
         WWW www = new WWW(requesturl);

@@ -17,7 +17,9 @@ public class CarFacingForward : MonoBehaviour
         // A -90° turn about Y maps +X movement to +Z, so the model's local +X ends up facing the
         // travel direction.
         directionVector = Quaternion.Euler(InitialRotationOffset) * directionVector;
-        transform.rotation = Quaternion.LookRotation(directionVector);
+        // A car that did not move this frame keeps its rotation.
+        if (directionVector.sqrMagnitude > 0f)
+            transform.rotation = Quaternion.LookRotation(directionVector);
 
         // Stored after rotating, so the next delta covers exactly one frame of movement.
         previousPosition = transform.position;

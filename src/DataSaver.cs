@@ -26,9 +26,7 @@ public static class DataSaver
 		string dataPath = Path.Combine(Application.persistentDataPath, "data");
 		dataPath = Path.Combine(dataPath, dataFileName + ".txt");
 		string jsonData = JsonUtility.ToJson(dataToSave, true);
-		// The JSON is stored as ASCII, so any non-ASCII character in a string field is written as
-		// '?' and does not come back on load.
-		byte[] jsonByte = Encoding.ASCII.GetBytes(jsonData);
+		byte[] jsonByte = Encoding.UTF8.GetBytes(jsonData);
 		
 		// The folder is created on first save; loadData and deleteData only report a missing
 		// folder and never create one.
@@ -81,7 +79,7 @@ public static class DataSaver
 		}
 
 		// If the read above threw, jsonByte is still null when it reaches this decode.
-		string jsonData = Encoding.ASCII.GetString(jsonByte);
+		string jsonData = Encoding.UTF8.GetString(jsonByte);
         
         // JsonUtility.FromJson throws on malformed text, and that exception is not caught here.
         object load = JsonUtility.FromJson<T>(jsonData);
@@ -146,7 +144,7 @@ public static class DataSaver
         dataPath = Path.Combine(dataPath, userPinsCollectionFilename + ".txt");
 
         string jsonData = JsonHelper.ToJson<PinData>(tmpList.ToArray(), true);
-        byte[] jsonByte = Encoding.ASCII.GetBytes(jsonData);
+        byte[] jsonByte = Encoding.UTF8.GetBytes(jsonData);
 
         if (!Directory.Exists(Path.GetDirectoryName(dataPath)))
         {
@@ -201,7 +199,7 @@ public static class DataSaver
             Debug.LogWarning("Error: " + e.Message);
         }
 
-        string jsonData = Encoding.ASCII.GetString(jsonByte);
+        string jsonData = Encoding.UTF8.GetString(jsonByte);
         PinData[] tmpList = JsonHelper.FromJson<PinData>(jsonData);
         if (tmpList != null)
         {

@@ -85,6 +85,11 @@ public class Hotspot : MonoBehaviour {
     {
         iBeaconReceiver.BeaconRangeChangedEvent += HandleDidRangeBeacons;
     }
+
+    private void OnDestroy()
+    {
+        iBeaconReceiver.BeaconRangeChangedEvent -= HandleDidRangeBeacons;
+    }
     
     private void Update()
     {

@@ -14,6 +14,10 @@ public class HotspotsManager : MonoBehaviour {
         BluetoothState.BluetoothStateChangedEvent += BluetoothState_BluetoothStateChangedEvent;
     }
 
+    void OnDestroy () {
+        BluetoothState.BluetoothStateChangedEvent -= BluetoothState_BluetoothStateChangedEvent;
+    }
+
     /// <summary>
     /// For unknown, unauthorized or powered-off states the code asks to enable Bluetooth and
     /// re-initialises; the other states are ignored.

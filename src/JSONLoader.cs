@@ -14,6 +14,11 @@ public class JSONLoader : MonoBehaviour
         setupQuestions();
     }
 
+    void OnDestroy()
+    {
+        LocalizationManager.OnLocalizeEvent -= LocalizationManager_OnLocalizeEvent;
+    }
+
     void setupQuestions()
     {
         // The resource name comes from the localized term, so each language loads its own file.

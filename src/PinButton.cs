@@ -84,6 +84,7 @@ public class PinButton : MonoBehaviour
 
     public void Setup(PinData _pinDataRef)
     {
+        pinDataRef = _pinDataRef;
         NewIcon.SetActive(pinDataRef.New);
     }
 

@@ -50,7 +50,7 @@ namespace Telbereldata
         {
             string deviceID = SystemInfo.deviceUniqueIdentifier;
             string hash = Md5Sum(deviceID + _pinData.Name + saltMD5_PinChecker + _pinData.UniqueID);
-            string url = pinCheckerBaseURL + "?deviceID=" + deviceID + "&pinName=" + _pinData.Name + "&pinUniqueID=" + _pinData.UniqueID + "&nbreMaxCollect=" + _pinData.NbreMaxCollect + "&hash=" + hash;
+            string url = pinCheckerBaseURL + "?deviceID=" + System.Uri.EscapeDataString(deviceID) + "&pinName=" + _pinData.Name + "&pinUniqueID=" + System.Uri.EscapeDataString(_pinData.UniqueID) + "&nbreMaxCollect=" + _pinData.NbreMaxCollect + "&hash=" + hash;
 
             WWW www = new WWW(url);
             yield return www;

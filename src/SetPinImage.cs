@@ -17,6 +17,8 @@ public class SetPinImage : MonoBehaviour
                 // The copies are children of the image, so they draw on top of it in sibling
                 // order.
                 var go = Instantiate(image.gameObject, image.gameObject.transform);
+                // The copy also holds copies of the earlier faint pieces; only the image itself is kept.
+                foreach (Transform copiedPiece in go.transform) { Destroy(copiedPiece.gameObject); }
                 var _image = go.GetComponent<Image>();
                 _image.sprite = _pinData.Pieces[i].Sprite;
                 _image.color = new Color(1,1,1,0.075f);

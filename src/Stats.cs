@@ -88,8 +88,10 @@ public class Stats : MonoBehaviour {
 				"\nTotal R2D2 Silver: " + TotalR2D2Silver +
 				"\nTotal Yoda Silver: " + TotalYodaSilver +
 				"\n::" +
+				"\nTotal Chewbaca Gold: " + TotalChewbacaGold +
 				"\nTotal BB8 Gold: " + TotalBB8Gold +
 				"\nTotal Boba Fett Gold: " + TotalBobaFett_Gold +
+				"\nTotal Yoda Gold: " + TotalYodaGold +
 				"\n::\n"
 				);
 			// The flag is cleared after printing, so setting it in the inspector prints the totals

@@ -19,7 +19,7 @@ public class Utility
     }
     public static bool CheckIsUrlFormat(string strValue)
     {
-        return CheckIsFormat(@"(http://)?([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?", strValue);
+        return CheckIsFormat(@"^(http://)?([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?$", strValue);
     }
 }
 

@@ -208,6 +208,18 @@ public class GameLoopTests
     }
 
     [Fact]
+    public void APinImageShowsItsPieceOverOneFaintCopyOfEachOther()
+    {
+        using var game = OnMap();
+        var image = new GameObject("PinImage").AddComponent<Image>();
+        var pin = new PinData { Pieces = Enumerable.Range(0, 4).Select(i => new PinPieceData { Sprite = new Sprite { name = "Piece" + i } }).ToList() };
+        image.gameObject.AddComponent<SetPinImage>().image = image;
+        image.GetComponent<SetPinImage>().SetupImage(pin, 1);
+        game.Frames(1);
+        Assert.Equal(new[] { "Piece1", "Piece0", "Piece2", "Piece3" }, image.GetComponentsInChildren<Image>().Select(i => i.sprite.name));
+    }
+
+    [Fact]
     public void AnOfferIsTheFirstPieceUnderNbreMaxCollect()
     {
         using var game = OnMap();

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -16,6 +18,7 @@ namespace Tests
             Assert.False(Utility.CheckIsUrlFormat("   "));
             Assert.False(Utility.CheckIsUrlFormat(null));
             Assert.False(Utility.CheckIsUrlFormat("no-dot"));
+            Assert.False(Utility.CheckIsUrlFormat("See readme.txt for details"));
         }
 
         [Fact]
@@ -41,8 +44,35 @@ namespace Tests
                 var loaded = DataSaver.loadData<UserSettings>("Saved");
                 Assert.Equal(Coach.M, loaded.Coach);
                 Assert.True(loaded.OnboardingSeenOnce);
+                DataSaver.saveData(new ServerData { message = "Zoé, 환영합니다" }, "Saved");
+                Assert.Equal("Zoé, 환영합니다", DataSaver.loadData<ServerData>("Saved").message);
                 Assert.True(DataSaver.deleteData("Saved"));
                 Assert.Null(DataSaver.loadData<UserSettings>("Saved"));
+            }
+        }
+
+        /// <summary>Reads the network check in its Awake, as a script placed before it in a scene would.</summary>
+        class ReadsNetworkCheck : MonoBehaviour
+        {
+            public static NetworkCheck Read;
+
+            void Awake() { Read = NetworkCheck.Instance; }
+        }
+
+        [Fact]
+        public void ASceneSingletonReadBeforeItsAwakeStays()
+        {
+            using (var game = new TestGame())
+            {
+                Engine.RegisterScene("Probe", () =>
+                {
+                    new GameObject("Reader").AddComponent<ReadsNetworkCheck>();
+                    new GameObject("NetworkCheck").AddComponent<NetworkCheck>();
+                });
+                SceneManager.LoadScene("Probe");
+                game.Until(() => SceneManager.GetActiveScene().name == "Probe");
+                game.Frames(1);
+                Assert.True(ReadsNetworkCheck.Read != null && NetworkCheck.Instance == ReadsNetworkCheck.Read);
             }
         }
 

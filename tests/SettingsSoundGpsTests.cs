@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using I2.Loc;
 using Player;
 using UnityEngine;
@@ -126,6 +127,13 @@ namespace Tests
             game.Do(Far);
             game.Until(() => Count("TooFarWarning(Clone)") == 1, 7);
             Assert.Contains("Video Coach_M(Clone)", game.Do("wait 0.1", "show"));
+
+            // Simulated GPS keeps the error it was given and eases toward it.
+            var fix = Find<ActivateOnGPSFix>();
+            Find<MapNav>().simGPS = true;
+            fix.error = 20;
+            Pass(3);
+            Assert.True(fix.error == 20 && anim.GetFloat("error") > 15);
         }
 
         [Fact]
@@ -184,6 +192,11 @@ namespace Tests
             var game = OnMap();
             game.Do("tap GoToSettingsScene", "tap LoadMap", "wait 0.1");
             Assert.True(SceneManager.GetActiveScene().name == "Map" && game.Do("show").Contains("GPSStatus"));
+            // The replaced scene's hotspots, manager and question loader listen no more.
+            Func<Type, string, bool> alive = (type, name) => ((Delegate)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+                .GetInvocationList().All(d => d.Target is not Object o || o != null);
+            Assert.True(alive(typeof(iBeaconReceiver), "BeaconRangeChangedEvent") && alive(typeof(BluetoothState), "BluetoothStateChangedEvent")
+                && alive(typeof(LocalizationManager), "OnLocalizeEvent"));
             using (game = game.Restart())
             {
                 var show = game.Do("tap GoToSettingsScene", "tap LoadCollection", "wait 0.1", "show");
