@@ -59,6 +59,7 @@ public class BackgroundPinChecker : MonoBehaviour
         if (!string.IsNullOrEmpty(www.error) || string.IsNullOrEmpty(www.text))
         {
             Debug.LogError("www error (background check): " + www.error);
+            www.Dispose();
             yield break;
         }
 
@@ -75,6 +76,7 @@ public class BackgroundPinChecker : MonoBehaviour
             Debug.LogError("Faulty server answer, unable to deserialize json (background check): " + ex.Message);
             parseOK = false;
         }
+        www.Dispose();
 
         if (parseOK)
         {

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace UnityEngine
 {
     /// <summary>GET, or POST when postData is given; a coroutine yielding it resumes once done.</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         volatile bool done;
@@ -25,6 +25,9 @@ namespace UnityEngine
         public string error => done ? errorText : null;
         public string text => done ? body ?? "" : "";
         public override bool keepWaiting => !done;
+
+        /// <summary>The request's own objects are released when it ends, so nothing is left to free here.</summary>
+        public void Dispose() { }
 
         async Task Send(string url, byte[] postData, Dictionary<string, string> headers)
         {
