@@ -52,7 +52,7 @@ public class FollowPlayer : MonoBehaviour
 				cam.Follow(gameObject.transform);
 				FollowButtonImage.sprite = Follow;
 
-				GenericSingletonClass<AudioManager>.Instance.PlayTarget();
+				AudioManager.Instance.PlayTarget();
 			}
 		}
 		else

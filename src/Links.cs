@@ -62,7 +62,7 @@ public class Links : MonoBehaviour
         // a success with value false returned from server means
         // either the account is locked or the login/password are not matching a user
 
-        if(GenericSingletonClass<UserSettingsManager>.Instance.UserInfos().success) {
+        if(UserSettingsManager.Instance.UserInfos().success) {
             LinksList.SetActive(false);
             QRCode.SetActive(true);
         } else {

@@ -107,7 +107,7 @@ public class LoginFlow : MonoBehaviour
 
         // The coach comes from the saved user settings. Any value other than F or M shows no coach
         // video.
-        switch ( GenericSingletonClass<UserSettingsManager>.Instance.Settings().Coach ) {
+        switch ( UserSettingsManager.Instance.Settings().Coach ) {
             case Coach.F:
                 // A new coach is instantiated every time this method runs, under coachParent.
                 GameObject coach = Instantiate(CoachF,coachParent.transform);

@@ -6,13 +6,13 @@ public class PhotoboothQRCode : MonoBehaviour {
 	// Use this for initialization
 	void OnEnable () {
         // The code is re-encoded on every enable, so the current user's code is always shown.
-        string QrInfo =	GenericSingletonClass<UserSettingsManager>.Instance.UserInfos().QR_code;
+        string QrInfo =	UserSettingsManager.Instance.UserInfos().QR_code;
         GetComponent<SetQRCode>().Encode(QrInfo);
 	}
 
     public void SwitchQRType()
     {
-        string QrInfo = GenericSingletonClass<UserSettingsManager>.Instance.UserInfos().QR_code;
+        string QrInfo = UserSettingsManager.Instance.UserInfos().QR_code;
 
         // Toggles between QR and Code 128 using the same text. Any other format resets to QR.
         switch (GetComponent<SetQRCode>().e_qrController.eCodeFormat)

@@ -38,7 +38,7 @@ public class PlayerHeatmap : MonoBehaviour
                         Time.realtimeSinceStartup,
                         new System.Collections.Generic.Dictionary<string, object>
                         {
-                            {"Map", GenericSingletonClass<UserSettingsManager>.Instance.Settings().Map}
+                            {"Map", UserSettingsManager.Instance.Settings().Map}
                         });
 
                     timer = 0;

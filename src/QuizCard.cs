@@ -173,12 +173,12 @@ public class QuizCard : MonoBehaviour {
     /// </summary>
     void GetRandomQuestion(int _seed)
     {
-        question = GenericSingletonClass<QuizManager>.Instance.GetRandomQuestion(_seed);
+        question = QuizManager.Instance.GetRandomQuestion(_seed);
     }
 
     void GetQuestion(int i)
     {
-        question = GenericSingletonClass<QuizManager>.Instance.GetQuestion(i);
+        question = QuizManager.Instance.GetQuestion(i);
     }
 
     public void SetInvoker(GameObject _gameObject)
@@ -218,7 +218,7 @@ public class QuizCard : MonoBehaviour {
         DataSaver.SaveQuestionViewCount(question);
 
         // The pin is added to the collection before the part visual is spawned.
-        GenericSingletonClass<UserPinsCollection>.Instance.AddToCollection(InvokedBy.GetComponent<Hotspot>().OfferedPin);
+        UserPinsCollection.Instance.AddToCollection(InvokedBy.GetComponent<Hotspot>().OfferedPin);
         var hotspot = InvokedBy.GetComponent<Hotspot>();
 
         GameObject spawnedPinPart;

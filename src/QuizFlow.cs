@@ -34,7 +34,7 @@ public class QuizFlow : MonoBehaviour
 
         // A coach value other than F or M spawns no coach, and Win or Lose would then fail on
         // spawnedCoach.
-        var coach = GenericSingletonClass<UserSettingsManager>.Instance.Settings().Coach;
+        var coach = UserSettingsManager.Instance.Settings().Coach;
         switch(coach){
             case Coach.F:
             spawnedCoach = Instantiate(Coach_F_Quiz, CoachParent.transform);
@@ -55,7 +55,7 @@ public class QuizFlow : MonoBehaviour
 
         Anim.SetTrigger("Win");
 
-        var coach = GenericSingletonClass<UserSettingsManager>.Instance.Settings().Coach;
+        var coach = UserSettingsManager.Instance.Settings().Coach;
         switch(coach){
             case Coach.F:
             spawnedCoach.GetComponentInChildren<VideoPlayer>().clip = Coach_F_Win;
@@ -74,7 +74,7 @@ public class QuizFlow : MonoBehaviour
 
         Anim.SetTrigger("Lose");
 
-        var coach = GenericSingletonClass<UserSettingsManager>.Instance.Settings().Coach;
+        var coach = UserSettingsManager.Instance.Settings().Coach;
         switch(coach){
             case Coach.F:
             spawnedCoach.GetComponentInChildren<VideoPlayer>().clip = Coach_F_Loose;
@@ -115,11 +115,11 @@ public class QuizFlow : MonoBehaviour
 
     void loadCollectionScene()
     {
-        GenericSingletonClass<MenuNavigation>.Instance.GoToPinsCollectionScene();   
+        MenuNavigation.Instance.GoToPinsCollectionScene();   
     }
 
     void loadMapScene()
     {
-        GenericSingletonClass<MenuNavigation>.Instance.GoToMapScene();   
+        MenuNavigation.Instance.GoToMapScene();   
     }
 }

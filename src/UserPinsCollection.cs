@@ -56,7 +56,7 @@ public class UserPinsCollection : GenericSingletonClass<UserPinsCollection>
     {
         // Each owned pin is one Pin component under PinsButtonsParent. The result is a new list,
         // so callers can filter or change it without touching the scene.
-        GameObject collection = GenericSingletonClass<UserPinsCollection>.Instance.PinsButtonsParent.gameObject;
+        GameObject collection = UserPinsCollection.Instance.PinsButtonsParent.gameObject;
         Pin[] list = collection.GetComponentsInChildren<Pin>();
         return new List<Pin>(list);
     }
