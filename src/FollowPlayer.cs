@@ -72,8 +72,8 @@ public class FollowPlayer : MonoBehaviour
 			// Accuracy is divided by 1.6430769, then clamped to 7.5–90. For example, 30 gives
 			// about 18.26. Below about 12.3 the size stays at 7.5, and above about 147.9 it stays
 			// at 90.
-			float goneU = (gps.accuracy / 1.6430769f);
-			targetScale = Vector3.one * Mathf.Clamp(goneU, 7.5f, 90f);
+			float accuracyScale = (gps.accuracy / 1.6430769f);
+			targetScale = Vector3.one * Mathf.Clamp(accuracyScale, 7.5f, 90f);
 			scaleTimer = 0f;
 
 			prevStatus = currentStatus;
@@ -101,8 +101,8 @@ public class FollowPlayer : MonoBehaviour
 			// resize circle if accuracy change
 			if ((int)lastGPSAccuracy != (int)gps.accuracy)
 			{
-				float goneU = (gps.accuracy / 1.6430769f);
-				targetScale = Vector3.one * Mathf.Clamp(goneU, 7.5f, 90f);
+				float accuracyScale = (gps.accuracy / 1.6430769f);
+				targetScale = Vector3.one * Mathf.Clamp(accuracyScale, 7.5f, 90f);
 				scaleTimer = 0f;
 				lastGPSAccuracy = gps.accuracy;
 			}

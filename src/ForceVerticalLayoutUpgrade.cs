@@ -11,7 +11,7 @@ public class ForceVerticalLayoutUpgrade : MonoBehaviour {
     void Start() {
         // First call after roughly one frame at 60 fps, then every second for the life of the
         // object.
-        InvokeRepeating("forceUpdateLayout", 0.0166666675f, 1);
+        InvokeRepeating("forceUpdateLayout", 1f / 60f, 1);
     }
 
     void forceUpdateLayout(){

@@ -168,10 +168,10 @@ public class Hotspot : MonoBehaviour {
     /// Called by name through Lifecycle's SendMessage, so renaming it breaks activation because
     /// RequireReceiver is used.
     /// </summary>
-    private void ChangePin(Pin _name)
+    private void ChangePin(Pin _pin)
     {
-        BroadcastMessage("ChangePinVisual", _name);
-        OfferedPin = _name;
+        BroadcastMessage("ChangePinVisual", _pin);
+        OfferedPin = _pin;
     }
 
     private void onConsume()

@@ -24,8 +24,8 @@ public class QuizManager : GenericSingletonClass<QuizManager>{
         // When every question has been seen, a seeded index is picked from all questions instead.
         if(allUnseenQuestions == null || allUnseenQuestions.Count < 1){
             var r = new System.Random(_seed);
-            var allIndexes = r.Next(0, QuizData.Questions.Count);
-            return QuizData.Questions[allIndexes];
+            var randomIndex = r.Next(0, QuizData.Questions.Count);
+            return QuizData.Questions[randomIndex];
         }
         return allUnseenQuestions[0];
     }
