@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests;
 
-/// <summary>Jobs 5 (hotspot spawns), 6 (beacon range), 7 (quiz) and 9 (collection), and their rules.</summary>
+/// <summary>Hotspot spawns, beacon range, the quiz and the collection, and their rules.</summary>
 public class GameLoopTests
 {
     const string Near = "beacon 25228 10316 near", TapPin = "tap GLV_Hotspot_1/OnTap", Certain = "'Minutes':10,'Seconds':0,'ChanceOfSpawn':100";
@@ -76,7 +76,7 @@ public class GameLoopTests
     static void Only(Names name) => PinsDictionary.Instance.Commons.RemoveAll(p => p.PinData.Name != name);
 
     [Fact]
-    public void Job5_AHotspotSpawnsAPinOnItsPeriod()
+    public void AHotspotSpawnsAPinOnItsPeriod()
     {
         using var game = OnMap();
         var stats = Spot<Stats>(1);
@@ -100,7 +100,7 @@ public class GameLoopTests
     }
 
     [Fact]
-    public void Job6_ABeaconPutsItsHotspotInRangeTillUnknownOr7SecondsUnseen()
+    public void ABeaconPutsItsHotspotInRangeTillUnknownOr7SecondsUnseen()
     {
         using var game = OnMap();
         var first = Spot<Hotspot>(1);
@@ -120,7 +120,7 @@ public class GameLoopTests
     }
 
     [Fact]
-    public void Job7_ASpawnedPinOpensTheQuizAndARightAnswerWinsThePiece()
+    public void ASpawnedPinOpensTheQuizAndARightAnswerWinsThePiece()
     {
         using var game = OnMap();
         var offered = Spawned(game).GetComponent<Hotspot>().OfferedPin.PinData;
@@ -161,7 +161,7 @@ public class GameLoopTests
     }
 
     [Fact]
-    public void Job9_AWonPinGrowsInAndStaysAfterARestartItsSpawnConsumed()
+    public void AWonPinGrowsInAndStaysAfterARestartItsSpawnConsumed()
     {
         var game = OnMap();
         Assert.Contains("NoPinsHint", game.Do("tap GoToPinsCollectionScene", "show"));

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 19: the helpers the game's jobs rest on.</summary>
+    /// <summary>The helpers the game rests on.</summary>
     public class HelpersTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 2 (terms and languages) and 8 (questions by language), and the rules they rest on.</summary>
+    /// <summary>Terms and languages, and questions by language, and the rules they rest on.</summary>
     public class LanguageTests
     {
         static QuizData Quiz => Object.FindObjectOfType<QuizData>();

@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-    /// <summary>Jobs 13 settings, 14 sound, 15 GPS, 16 version lock, 18 map life, 19's scenes; their rules.</summary>
+    /// <summary>Settings, sound, GPS, the version lock, the map's life and the helper scenes; their rules.</summary>
     public class SettingsSoundGpsTests
     {
         const string Far = "gps on 10 37.66 128.6718";

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 1 (start-up routing), 3 (coach choice, tutorial) and 4 (menu), and their rules.</summary>
+    /// <summary>Start-up routing, coach choice and tutorial, and the menu, and their rules.</summary>
     public class StartAndMenuTests
     {
         static int Scene => SceneManager.GetActiveScene().buildIndex;

@@ -12,13 +12,13 @@ using L = I2.Loc.ScriptLocalization;
 
 namespace Tests
 {
-    /// <summary>Jobs 10, 11, 12 and 17 against the stand-in server, started in-process for each test.</summary>
-    public class ServerJobsTests : IDisposable
+    /// <summary>Claims, accounts, links and the network check against the stand-in server, started in-process for each test.</summary>
+    public class ServerTests : IDisposable
     {
         readonly GameServer server = new GameServer(GameServer.FreePort());
         static readonly HttpClient http = new HttpClient();
 
-        public ServerJobsTests() { server.Start(); }
+        public ServerTests() { server.Start(); }
 
         public void Dispose() { server.Dispose(); }
 
@@ -72,7 +72,7 @@ namespace Tests
         string Address(TestGame g) => g.Log.FindLast(l => l.Contains("Claim address: ")).Split("Claim address: ")[1];
 
         [Fact]
-        public void Job10_AClaimedPinLosesItsBadgeOnceTheBoothScansItsCode()
+        public void AClaimedPinLosesItsBadgeOnceTheBoothScansItsCode()
         {
             using var g = Phone();
             UserPinsCollection.Instance.AddToCollection(Jersey("1_3_Jersey_1"));
@@ -94,7 +94,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job11_RegisterThenLogInOnAnotherPhone()
+        public void RegisterThenLogInOnAnotherPhone()
         {
             using (var g = Phone())
             {
@@ -124,7 +124,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job12_LinksOpenTheirAddressesAndTheQRButtonShowsTheAccountsCode()
+        public void LinksOpenTheirAddressesAndTheQRButtonShowsTheAccountsCode()
         {
             using var g = Phone();
             g.Do("tap GoToLinksScene");
@@ -153,7 +153,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job17_NetworkCheckReadsTheServersPage()
+        public void NetworkCheckReadsTheServersPage()
         {
             using var g = Phone();
             Assert.True(NetworkCheck.Instance.InternetAvailable());
