@@ -52,18 +52,17 @@ public class QuizCard : MonoBehaviour {
             Debug.LogError("howManyAnswers < 1 || howManyAnswers > 4");
         }
 
-        // Despite its name this is just the running answer index, and each index is checked by
-        // setupCorrectAnswerWas.
-        int indexOfCorrectAnswer = 0;
+        // Each answer index is checked by setupCorrectAnswerWas.
+        int answerIndex = 0;
 
         switch (howManyAnswers)
         {
             case 1:
-                indexOfCorrectAnswer = 0;
+                answerIndex = 0;
 
                 Answer1.SetActive(true);
-                Answer1.GetComponent<AnswerButton>().Setup(question.answers[indexOfCorrectAnswer].answerText, question.answers[indexOfCorrectAnswer].isCorrect);
-                setupCorrectAnswerWas(indexOfCorrectAnswer);
+                Answer1.GetComponent<AnswerButton>().Setup(question.answers[answerIndex].answerText, question.answers[answerIndex].isCorrect);
+                setupCorrectAnswerWas(answerIndex);
 
                 Answer2.SetActive(false);
                 Answer3.SetActive(false);
@@ -71,59 +70,59 @@ public class QuizCard : MonoBehaviour {
                 break;
 
             case 2:
-                indexOfCorrectAnswer = 0;
+                answerIndex = 0;
                 Answer1.SetActive(true);
-                Answer1.GetComponent<AnswerButton>().Setup(question.answers[indexOfCorrectAnswer].answerText, question.answers[indexOfCorrectAnswer].isCorrect);
-                setupCorrectAnswerWas(indexOfCorrectAnswer);
+                Answer1.GetComponent<AnswerButton>().Setup(question.answers[answerIndex].answerText, question.answers[answerIndex].isCorrect);
+                setupCorrectAnswerWas(answerIndex);
 
-                indexOfCorrectAnswer++;
+                answerIndex++;
                 Answer2.SetActive(true);
-                Answer2.GetComponent<AnswerButton>().Setup(question.answers[indexOfCorrectAnswer].answerText, question.answers[indexOfCorrectAnswer].isCorrect);
-                setupCorrectAnswerWas(indexOfCorrectAnswer);
+                Answer2.GetComponent<AnswerButton>().Setup(question.answers[answerIndex].answerText, question.answers[answerIndex].isCorrect);
+                setupCorrectAnswerWas(answerIndex);
 
                 Answer3.SetActive(false);
                 Answer4.SetActive(false);
                 break;
 
             case 3:
-                indexOfCorrectAnswer = 0;
+                answerIndex = 0;
                 Answer1.SetActive(true);
-                Answer1.GetComponent<AnswerButton>().Setup(question.answers[indexOfCorrectAnswer].answerText, question.answers[indexOfCorrectAnswer].isCorrect);
-                setupCorrectAnswerWas(indexOfCorrectAnswer);
+                Answer1.GetComponent<AnswerButton>().Setup(question.answers[answerIndex].answerText, question.answers[answerIndex].isCorrect);
+                setupCorrectAnswerWas(answerIndex);
 
-                indexOfCorrectAnswer++;
+                answerIndex++;
                 Answer2.SetActive(true);
-                Answer2.GetComponent<AnswerButton>().Setup(question.answers[indexOfCorrectAnswer].answerText, question.answers[indexOfCorrectAnswer].isCorrect);
-                setupCorrectAnswerWas(indexOfCorrectAnswer);
+                Answer2.GetComponent<AnswerButton>().Setup(question.answers[answerIndex].answerText, question.answers[answerIndex].isCorrect);
+                setupCorrectAnswerWas(answerIndex);
 
-                indexOfCorrectAnswer++;
+                answerIndex++;
                 Answer3.SetActive(true);
-                Answer3.GetComponent<AnswerButton>().Setup(question.answers[indexOfCorrectAnswer].answerText, question.answers[indexOfCorrectAnswer].isCorrect);
-                setupCorrectAnswerWas(indexOfCorrectAnswer);
+                Answer3.GetComponent<AnswerButton>().Setup(question.answers[answerIndex].answerText, question.answers[answerIndex].isCorrect);
+                setupCorrectAnswerWas(answerIndex);
 
                 Answer4.SetActive(false);
                 break;
 
             case 4:
-                indexOfCorrectAnswer = 0;
+                answerIndex = 0;
                 Answer1.SetActive(true);
-                Answer1.GetComponent<AnswerButton>().Setup(question.answers[indexOfCorrectAnswer].answerText, question.answers[indexOfCorrectAnswer].isCorrect);
-                setupCorrectAnswerWas(indexOfCorrectAnswer);
+                Answer1.GetComponent<AnswerButton>().Setup(question.answers[answerIndex].answerText, question.answers[answerIndex].isCorrect);
+                setupCorrectAnswerWas(answerIndex);
 
-                indexOfCorrectAnswer++;
+                answerIndex++;
                 Answer2.SetActive(true);
-                Answer2.GetComponent<AnswerButton>().Setup(question.answers[indexOfCorrectAnswer].answerText, question.answers[indexOfCorrectAnswer].isCorrect);
-                setupCorrectAnswerWas(indexOfCorrectAnswer);
+                Answer2.GetComponent<AnswerButton>().Setup(question.answers[answerIndex].answerText, question.answers[answerIndex].isCorrect);
+                setupCorrectAnswerWas(answerIndex);
 
-                indexOfCorrectAnswer++;
+                answerIndex++;
                 Answer3.SetActive(true);
-                Answer3.GetComponent<AnswerButton>().Setup(question.answers[indexOfCorrectAnswer].answerText, question.answers[indexOfCorrectAnswer].isCorrect);
-                setupCorrectAnswerWas(indexOfCorrectAnswer);
+                Answer3.GetComponent<AnswerButton>().Setup(question.answers[answerIndex].answerText, question.answers[answerIndex].isCorrect);
+                setupCorrectAnswerWas(answerIndex);
 
-                indexOfCorrectAnswer++;
+                answerIndex++;
                 Answer4.SetActive(true);
-                Answer4.GetComponent<AnswerButton>().Setup(question.answers[indexOfCorrectAnswer].answerText, question.answers[indexOfCorrectAnswer].isCorrect);
-                setupCorrectAnswerWas(indexOfCorrectAnswer);
+                Answer4.GetComponent<AnswerButton>().Setup(question.answers[answerIndex].answerText, question.answers[answerIndex].isCorrect);
+                setupCorrectAnswerWas(answerIndex);
                 break;
 
             default:
